@@ -14,7 +14,7 @@ namespace XConvert
         private bool config;
 
         // Defining control ids for all the controls that need to be hidden or forbidden
-        private const int ID_RUN_APP_ALLOWED = 1555;
+        internal const int ID_RUN_APP_ALLOWED = 1555;
         private const int IDD_DATASETLISTDLG = 10973;
         private bool isInstanceMethod = true;
         #endregion

@@ -56,7 +56,7 @@ namespace XConvert
                                 ThermoFisher.Foundation.Configuration.AuditingCurrentUserRegistryKey.XconvertUserSettings, Microsoft.Win32.RegistryKeyPermissionCheck.ReadWriteSubTree,
                                 RegistryRights.QueryValues | RegistryRights.SetValue | RegistryRights.CreateSubKey | RegistryRights.EnumerateSubKeys | RegistryRights.Notify | RegistryRights.ReadPermissions);
 
-            for (int i = 0; i < commandLineArgumentsArray.Length; i++)
+            for (int i = 1; i < commandLineArgumentsArray.Length; i++)
             {
                 commandLineArguments = commandLineArgumentsArray[i].ToLower().Trim();
 
@@ -243,6 +243,7 @@ namespace XConvert
                         file.RecordDestinationName);
 
                 Console.WriteLine(Environment.NewLine + strMessage);
+                Classes.Auditing.LogToCFRDatabase(new Classes.FileConvertSessionData(), new FConvertRecord[] { file });
             }
         }
 

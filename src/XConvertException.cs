@@ -1,0 +1,12 @@
+using System;
+
+namespace XConvert
+{
+    /// <summary>
+    /// An error of XConvert.
+    /// </summary>
+    [Serializable]
+    public class XConvertException : Exception
+    {
+    }
+}
