@@ -198,7 +198,7 @@ namespace XConvert
 
                 file.RecordSourceName = currentFilename + fileExtension;
 
-                DriveType driveType = GetDriveType(sourcePath);
+                DriveType driveType = GetDriveType(Path.GetPathRoot(Path.Combine(Environment.CurrentDirectory, sourcePath)));
 
                 if ((driveType == DriveType.Network) && (file.RecordSourceFormat != ConvertFileFormat.CONVERT_FORMAT_UNKNOWN))
                 {
@@ -222,7 +222,7 @@ namespace XConvert
                     file.RecordDestinationPath = destinationPath;
                 }
 
-                driveType = GetDriveType(destinationPath);
+                driveType = GetDriveType(Path.GetPathRoot(Path.Combine(Environment.CurrentDirectory, file.RecordDestinationPath)));
 
                 if ((driveType == DriveType.Network) && (file.RecordDestinationFormat != ConvertFileFormat.CONVERT_FORMAT_UNKNOWN))
                 {

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Runtime.InteropServices;
 
 namespace XConvert.Classes
@@ -10,13 +12,13 @@ namespace XConvert.Classes
         internal const int DRIVE_REMOTE = 4;
 
         /// <summary>
-        /// Retrieves the drive type of a path.
+        /// Retrieves the drive type of the drive that holds a path.
         /// </summary>
         /// <param name="path">The path.</param>
         /// <returns>The drive type.</returns>
         internal static int GetDriveTypeMethod(string path)
         {
-            return GetDriveType(path);
+            return GetDriveType(Path.GetPathRoot(Path.Combine(Environment.CurrentDirectory, path)));
         }
 
         [DllImport("kernel32.dll")]
