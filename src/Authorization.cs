@@ -73,8 +73,8 @@ namespace XConvert
                             if (showWarning && !useWarning)
                             {
                                 MessageBox.Show(
-                                    Convert.ToString(Resources.CommonResourceFile.SecurityCheckError, System.Threading.Thread.CurrentThread.CurrentCulture),
-                                    Convert.ToString(Resources.CommonResourceFile.CurrentApplicationName, System.Threading.Thread.CurrentThread.CurrentCulture),
+                                    Resources.CommonResourceFile.SecurityCheckError,
+                                    Resources.CommonResourceFile.CurrentApplicationName,
                                     MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, 0);
 
                                 Environment.Exit(0);
@@ -89,8 +89,8 @@ namespace XConvert
                             if (showWarning && !useWarning)
                             {
                                 MessageBox.Show(
-                                    Convert.ToString(Resources.CommonResourceFile.SecurityCheckError, System.Threading.Thread.CurrentThread.CurrentCulture),
-                                     Convert.ToString(Resources.CommonResourceFile.CurrentApplicationName, System.Threading.Thread.CurrentThread.CurrentCulture),
+                                    Resources.CommonResourceFile.SecurityCheckError,
+                                     Resources.CommonResourceFile.CurrentApplicationName,
                                      MessageBoxButtons.OK, MessageBoxIcon.Asterisk,
                                      MessageBoxDefaultButton.Button1, 0);
 
