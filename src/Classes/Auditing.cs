@@ -254,7 +254,7 @@ namespace XConvert.Classes
                     for (int i = 0; i < fileConvertRecordArray.Length; i++)
                     {
                         ThermoFisher.Foundation.FConvert.FConvertRecord tempFileConvertRecord = fileConvertRecordArray[i];
-                        if (fileConvertRecordArray[i] != null && tempFileConvertRecord != null && IsDatabaseConfigured())
+                        if (tempFileConvertRecord != null && IsDatabaseConfigured())
                         {
                             StringBuilder strFileName = new StringBuilder();
                             bool exceptionLog = true;
