@@ -374,9 +374,9 @@ namespace XConvert.Classes
         /// <returns>File extension.</returns>
         public static string GetFileExtension(string sourceName)
         {
-            string fextn = Path.GetExtension(sourceName);
-            fextn = fextn.Replace(".", "").Trim(new char[] { ' ' });
-            return fextn;
+            string fileExtension = Path.GetExtension(sourceName);
+            fileExtension = fileExtension.Replace(".", "").Trim(new char[] { ' ' });
+            return fileExtension;
         }
 
         /// <summary>
