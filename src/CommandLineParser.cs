@@ -36,7 +36,7 @@ namespace XConvert
         /// </summary>
         public void PerformCommandLineProcessing()
         {
-            string commandLineArguments;
+            string commandLineArgument;
             string sourceFileName = string.Empty;
             string sourcePath = string.Empty;
             string destinationPath = string.Empty;
@@ -58,11 +58,11 @@ namespace XConvert
 
             for (int i = 1; i < commandLineArgumentsArray.Length; i++)
             {
-                commandLineArguments = commandLineArgumentsArray[i].ToLower().Trim();
+                commandLineArgument = commandLineArgumentsArray[i].ToLower().Trim();
 
-                if (commandLineArguments.StartsWith("/d", StringComparison.Ordinal) && (commandLineArguments.Length == 3))
+                if (commandLineArgument.StartsWith("/d", StringComparison.Ordinal) && (commandLineArgument.Length == 3))
                 {
-                    string arg = commandLineArguments.Substring(2, 1);
+                    string arg = commandLineArgument.Substring(2, 1);
                     if (string.Equals(arg, _rawFormat, StringComparison.OrdinalIgnoreCase))
                     {
                         file.RecordDestinationFormat = ConvertFileFormat.CONVERT_FORMAT_RAW_XCALIBUR;
@@ -81,15 +81,15 @@ namespace XConvert
                     }
                     else 
                     {
-                        Console.WriteLine(string.Format("{0} is not supported", commandLineArguments));
+                        Console.WriteLine(string.Format("{0} is not supported", commandLineArgument));
                         return;
                     }
 
                     isDestinationFormat = true;
                 }
-                else if (commandLineArguments.StartsWith("/s", StringComparison.Ordinal) && (commandLineArguments.Length == 3))
+                else if (commandLineArgument.StartsWith("/s", StringComparison.Ordinal) && (commandLineArgument.Length == 3))
                 {
-                    string arg = commandLineArguments.Substring(commandLineArguments.Length - 1);
+                    string arg = commandLineArgument.Substring(commandLineArgument.Length - 1);
                     if (string.Equals(arg, _rawFormat, StringComparison.OrdinalIgnoreCase))
                     {
                         file.RecordSourceFormat = ConvertFileFormat.CONVERT_FORMAT_RAW_XCALIBUR;
@@ -104,17 +104,17 @@ namespace XConvert
                     }
                     else
                     {
-                        Console.WriteLine(string.Format("{0} is not supported", commandLineArguments));
+                        Console.WriteLine(string.Format("{0} is not supported", commandLineArgument));
                         return;
                     }
 
                     isSourceFormat = true;
                 }
-                else if (commandLineArguments.StartsWith("/o", StringComparison.Ordinal))
+                else if (commandLineArgument.StartsWith("/o", StringComparison.Ordinal))
                 {
-                    if (commandLineArguments.Length > 2)
+                    if (commandLineArgument.Length > 2)
                     {
-                        destinationPath = commandLineArguments.Substring(2);
+                        destinationPath = commandLineArgument.Substring(2);
                     }
                     else if ((commandLineArgumentsArray.Length - i - 1) > 0)
                     {
@@ -128,7 +128,7 @@ namespace XConvert
                 }
                 else
                 {
-                    sourceFileName = commandLineArguments;
+                    sourceFileName = commandLineArgument;
                 }
             }
 
